@@ -75,9 +75,12 @@ public class KGnGfidiWCF : IKGnGfidiWCF
         return Eco("AS_DataRequest", ProviderName, Data);
     }
 
+    /// <summary>
+    /// The contract names no known type here, so the answer is the operation's name as text.
+    /// </summary>
     public object AS_GetProviderNames()
     {
-        return Eco("AS_GetProviderNames");
+        return Eco("AS_GetProviderNames")[0];
     }
 
     public object AS_GetParams(string ProviderName, ref object OwnerData)
