@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using KGnGfidiBD;
 using Xunit;
 
@@ -76,12 +77,26 @@ public class AppServerFixture : IDisposable
     }
 
     /// <summary>
+    /// A KGnGfidi connected to the stand-in. Mono's listener drops a connection that arrives while
+    /// it is closing the previous session's socket, and the client then waits a minute for the open
+    /// to time out: the pause lets that close finish first.
+    /// </summary>
+    public KGnGfidi Conecta()
+    {
+        Thread.Sleep(200);
+
+        KGnGfidi l_kgn = new KGnGfidi();
+        l_kgn.Set_Appserver("127.0.0.1:" + Puerto, "KGnGfidiWCF");
+
+        return l_kgn;
+    }
+
+    /// <summary>
     /// A KGnGfidi connected to the stand-in, after ProgramLogin with the given password.
     /// </summary>
     public KGnGfidi Ingresa(string pClave, out int pResultado, out object pDataOut, out string pError)
     {
-        KGnGfidi l_kgn = new KGnGfidi();
-        l_kgn.Set_Appserver("127.0.0.1:" + Puerto, "KGnGfidiWCF");
+        KGnGfidi l_kgn = Conecta();
         pResultado = l_kgn.ProgramLogin(new object[] { Usuario, pClave }, out pDataOut, out pError);
 
         return l_kgn;

@@ -159,10 +159,8 @@ public class JobTests
     [Fact]
     public void ServerFault_ReachesComWithItsText()
     {
-        using (KGnGfidi l_kgn = new KGnGfidi())
+        using (KGnGfidi l_kgn = g_server.Conecta())
         {
-            l_kgn.Set_Appserver("127.0.0.1:" + g_server.Puerto, "KGnGfidiWCF");
-
             COMException l_error = Assert.Throws<COMException>(() => l_kgn.BuscarFechaServidor());
             Assert.Equal("La sesion no ha iniciado: llame primero a ProgramLogin (BuscarFechaServidor)", l_error.Message);
         }
