@@ -47,7 +47,7 @@ public class AppServerFixture : IDisposable
     public void Inicia()
     {
         string l_exe = typeof(AppServerFixture).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppServer").Value;
-        ProcessStartInfo l_info = new ProcessStartInfo("mono", l_exe + " " + Puerto + " " + Usuario + " " + Clave);
+        ProcessStartInfo l_info = new ProcessStartInfo("mono", "\"" + l_exe + "\" " + Puerto + " " + Usuario + " " + Clave);
         l_info.RedirectStandardOutput = true;
 
         BlockingCollection<string> l_lineas = new BlockingCollection<string>();
