@@ -40,9 +40,9 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
     private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
     /// <summary>
-    /// Retries once after a CommunicationException or TimeoutException: reconnect, log in again,
-    /// repeat the call. If the retry fails, its exception leaves the method without conversion to
-    /// COMException.
+    /// Retries once after a CommunicationException: reconnect, log in again, repeat the call. If the
+    /// retry fails, its exception leaves the method without conversion to COMException. A timeout is
+    /// raised, not retried: the server may already have applied the deltas.
     /// </summary>
     public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
     {
@@ -73,16 +73,9 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
 
             return (l_return);
         }
-        catch (TimeoutException)
+        catch (TimeoutException e3)
         {
-            InicializaServer();
-
-            object l_return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-            if (l_return == null)
-                return (System.DBNull.Value);
-
-            return (l_return);
+            throw new COMException(e3.GetType().FullName + Message);
         }
         catch (Exception e2)
         {
@@ -311,25 +304,26 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
 
     /// <summary>
     /// Order matters: a new channel first, then a login on it with the stored g_data_in. A login
-    /// result of 1 is treated as failure and raised with the text the service returned.
+    /// result of 1 (refused) or 0 (connection or timeout error) is raised with its error text.
     /// </summary>
     private void InicializaServer()
     {
         Set_Appserver(g_valueA, g_valueB);
 
-        // If this login hits a connection or timeout error, ProgramLogin returns 0, so the check
-        // passes and the caller goes ahead with its retry.
-        if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+        if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) <= 1)
             throw new COMException(g_Txterror);
     }
 
     /// <summary>
-    /// Replaces the channel without closing the previous one.
+    /// Aborts the previous channel, if any, and replaces it.
     /// </summary>
     public void Set_Appserver(string valueA, string valueB)
     {
         g_valueA = valueA;
         g_valueB = valueB;
+
+        if (com != null)
+            ((IClientChannel)com).Abort();
 
         // The arguments are passed through to ServiceWrapper unchanged.
         com = new ServiceWrapper<IKGnGfidiWCF>(valueA, valueB).Channel;
@@ -559,8 +553,8 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
     }
 
     /// <summary>
-    /// Retries once after a reconnect and fresh login, like AS_ApplyUpdates. The retry runs outside
-    /// any handler, so its exceptions reach COM unconverted.
+    /// Retries once after a reconnect and fresh login, like AS_ApplyUpdates, and like it raises a
+    /// timeout. The retry runs outside any handler, so its exceptions reach COM unconverted.
     /// </summary>
     public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
     {
@@ -591,17 +585,9 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
 
             return l_return;
         }
-        catch (TimeoutException)
+        catch (TimeoutException e3)
         {
-            InicializaServer();
-
-            object[] data_in = (object[])pDataIN;
-
-            object[] Result;
-            int l_return = com.EjecutarSQL(data_in, out Result, out pStError);
-            pDataOUT = Result;
-
-            return l_return;
+            throw new COMException(e3.GetType().FullName + "  " + Message);
         }
         catch (Exception e)
         {

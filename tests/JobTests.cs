@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using KGnGfidiBD;
 using Xunit;
 
@@ -181,13 +183,18 @@ public class JobTests
         KGnGfidi l_noReintenta = g_server.Ingresa();
         KGnGfidi l_reintenta = g_server.Ingresa();
 
+        // A write whose reply times out may have been applied: it raises and is not sent again.
+        int l_errorCount;
+        object l_owner = "o";
+        ((IContextChannel)typeof(KGnGfidi).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(l_reintenta)).OperationTimeout = TimeSpan.FromSeconds(1);
+        Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => l_reintenta.AS_ApplyUpdates("dsp", "lento", 5, out l_errorCount, ref l_owner)).Message);
+
         g_server.Detiene();
         g_server.Inicia();
 
         object l_out;
         Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => l_noReintenta.Generic(new object[] { "a" }, out l_out)).Message);
         object l_params = "p";
-        object l_owner = "o";
         Assert.Throws<COMException>(() => l_noReintenta.AS_Execute("dsp", "DELETE", ref l_params, ref l_owner));
         l_noReintenta.Dispose();
 

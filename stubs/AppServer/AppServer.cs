@@ -61,6 +61,11 @@ public class KGnGfidiWCF : IKGnGfidiWCF
     {
         OwnerData = Eco("AS_ApplyUpdates", ProviderName, Delta, MaxErrors, OwnerData);
         ErrorCount = 0;
+
+        // A delta of "lento" is applied slowly, so that the client's timeout passes first.
+        if ("lento".Equals(Delta))
+            Thread.Sleep(3000);
+
         return null;
     }
 
