@@ -12,7 +12,7 @@ namespace KGnGfidiBD
 
 public interface IKGnGfidi
 {
-    void Set_Appserver(string valueA, string valueB);
+    void Set_Appserver(string pStServidor, string pStServicio);
     /// <summary>
     /// Returns 1 on login failure, and 0 when the service could not be reached.
     /// </summary>

@@ -30,8 +30,8 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
     /// The two Set_Appserver arguments, kept so InicializaServer can build a new channel to the
     /// same place.
     /// </summary>
-    private string g_valueA;
-    private string g_valueB;
+    private string g_Servidor;
+    private string g_Servicio;
 
     #region IAppServer Members
     /// <summary>
@@ -308,7 +308,7 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
     /// </summary>
     private void InicializaServer()
     {
-        Set_Appserver(g_valueA, g_valueB);
+        Set_Appserver(g_Servidor, g_Servicio);
 
         if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) <= 1)
             throw new COMException(g_Txterror);
@@ -317,16 +317,16 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
     /// <summary>
     /// Aborts the previous channel, if any, and replaces it.
     /// </summary>
-    public void Set_Appserver(string valueA, string valueB)
+    public void Set_Appserver(string pStServidor, string pStServicio)
     {
-        g_valueA = valueA;
-        g_valueB = valueB;
+        g_Servidor = pStServidor;
+        g_Servicio = pStServicio;
 
         if (com != null)
             ((IClientChannel)com).Abort();
 
         // The arguments are passed through to ServiceWrapper unchanged.
-        com = new ServiceWrapper<IKGnGfidiWCF>(valueA, valueB).Channel;
+        com = new ServiceWrapper<IKGnGfidiWCF>(pStServidor, pStServicio).Channel;
     }
 
     /// <summary>
