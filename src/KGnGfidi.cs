@@ -109,8 +109,7 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
 
         try
         {
-            object l_return = null;
-            l_return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_param, ref OwnerData);
+            object l_return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_param, ref OwnerData);
             // The client always gets "" back in Params. The service's ref update to l_param is not
             // passed on.
             Params = "";
@@ -125,8 +124,7 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
         {
             InicializaServer();
 
-            object l_return = null;
-            l_return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_param, ref OwnerData);
+            object l_return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_param, ref OwnerData);
             Params = "";
 
             return (l_return);
@@ -135,8 +133,7 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
         {
             InicializaServer();
 
-            object l_return = null;
-            l_return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_param, ref OwnerData);
+            object l_return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_param, ref OwnerData);
             Params = "";
 
             return (l_return);
