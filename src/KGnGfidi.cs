@@ -603,6 +603,8 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
         
     }
 
+    #endregion
+
     #region IDisposable Members
 
     /// <summary>
@@ -627,6 +629,4 @@ public class KGnGfidi : IKGnGfidi, Midas.IAppServer, IDisposable
 
     #endregion
 }
-
-#endregion
 }
