@@ -8,17 +8,17 @@ using Xunit;
 namespace KGnGfidiBD.Tests
 {
 /// <summary>
-/// Each job of KGnGfidi as a COM client calls it, against the stand-in application server, which
-/// hands back the operation's name and the arguments that reached it.
+/// The calls of KGnGfidi, made as a COM client makes them, against the stand-in application
+/// server, which hands back the operation's name and the arguments that reached it.
 /// </summary>
 [Collection("AppServer")]
-public class JobTests
+public class KGnGfidiTests
 {
     private const string Inactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
     private readonly AppServerFixture g_server;
 
-    public JobTests(AppServerFixture pServer)
+    public KGnGfidiTests(AppServerFixture pServer)
     {
         g_server = pServer;
     }
